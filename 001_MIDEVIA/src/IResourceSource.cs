@@ -1,0 +1,7 @@
+namespace MIDEVIA
+{
+    public interface IResourceSource
+    {
+        void SendResources(string resourceName, double amount);
+    }
+}

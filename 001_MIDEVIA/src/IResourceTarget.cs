@@ -1,0 +1,7 @@
+namespace MIDEVIA
+{
+    public interface IResourceTarget
+    {
+        void ReceiveResources(string resourceName, double amount);
+    }
+}

@@ -1,0 +1,7 @@
+namespace MIDEVIA
+{
+    public interface IResourceTemplate
+    {
+        string Name { get; }
+    }
+}

@@ -1,0 +1,158 @@
+using System;
+using System.Globalization;
+using Lean;
+using MIDEVIA;
+using TMPro;
+using UIWidgets;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// Plays Unity's part: builds one scene in code from the game's components, sets their bindings,
+/// runs frames, sends pointer events and prints one line per job with what came out.
+/// </summary>
+public static class Program
+{
+    private static void RunFor(float seconds)
+    {
+        for (float time = 0; time < seconds; time += 0.02f)
+        {
+            Host.RunFrame(0.02f);
+        }
+    }
+
+    private static void Print(int job, string name, string result)
+    {
+        Console.WriteLine("{0,2}. {1}: {2}", job, name, result);
+    }
+
+    public static void Main()
+    {
+        GameObject sound = new GameObject("Sound");
+        AudioSource soundSource = sound.AddComponent<AudioSource>();
+        sound.AddComponent<SoundManager>();
+        GameObject music = new GameObject("Music");
+        AudioSource musicSource = music.AddComponent<AudioSource>();
+        music.AddComponent<MusicManager>();
+        LeanLocalization localization = new GameObject("Localization").AddComponent<LeanLocalization>();
+        new GameObject("Windows").AddComponent<WindowManager>();
+        new GameObject("Pool").AddComponent<PrefabPoolManager>();
+        GameObject label = new GameObject("Label");
+        TextMeshProUGUI text = label.AddComponent<TextMeshProUGUI>();
+        FailColorSetter fail = label.AddComponent<FailColorSetter>();
+        GameObject icon = new GameObject("Icon");
+        Image image = icon.AddComponent<Image>();
+        ImageSpriteSetter sprite = icon.AddComponent<ImageSpriteSetter>();
+        GameObject list = new GameObject("List");
+        ListViewIcons listView = list.AddComponent<ListViewIcons>();
+        ListViewIconsSelectionGetter selectionGetter = list.AddComponent<ListViewIconsSelectionGetter>();
+        ListViewIconsSelectionSetter selectionSetter = list.AddComponent<ListViewIconsSelectionSetter>();
+        LocalizedStringDataProvider phrase = new GameObject("Phrase").AddComponent<LocalizedStringDataProvider>();
+        MoneyStringFormatter money = new GameObject("Money").AddComponent<MoneyStringFormatter>();
+        GameObject button = new GameObject("Button");
+        button.AddComponent<Button>();
+        MouseEnterCommand enter = button.AddComponent<MouseEnterCommand>();
+        MouseExitCommand exit = button.AddComponent<MouseExitCommand>();
+        RightClickCommand rightClick = button.AddComponent<RightClickCommand>();
+        RegisterWindowTarget windowTarget = new GameObject("ShopWindow").AddComponent<RegisterWindowTarget>();
+        windowTarget.TargetId = "Shop";
+        GameObject coin = new GameObject("Coin");
+        coin.AddComponent<Image>();
+        coin.AddComponent<Glow>();
+        CoinFlight flight = new GameObject("CoinFlight").AddComponent<CoinFlight>();
+        flight.Prefab = coin.transform;
+        Host.RunFrame(0.02f);
+
+        fail.Data.Value = true;
+        string steady = text.color.ToString();
+        fail.Flash.Value = true;
+        string blinkStart = text.color.ToString();
+        RunFor(0.3f);
+        Print(1, "FailColorSetter", "fail " + steady + ", blink starts " + blinkStart + " with sound " + soundSource.clip.name + ", ends " + text.color);
+
+        sprite.Data.Value = new Sprite { name = "Crown" };
+        string shown = image.sprite.name + " alpha " + image.color.a;
+        sprite.Data.Value = null;
+        string hidden = "alpha " + image.color.a;
+        sprite.Data.Value = new Sprite { name = "Shield" };
+        Print(2, "ImageSpriteSetter", shown + ", none " + hidden + ", " + image.sprite.name + " alpha " + image.color.a);
+
+        object pushed = null;
+        selectionGetter.ValueChanged += value => pushed = value;
+        listView.Select(2);
+        Print(3, "ListViewIconsSelectionGetter", "picked item 2, binding got " + pushed);
+
+        selectionSetter.Data.Value = 4;
+        Print(4, "ListViewIconsSelectionSetter", "bound 4, list selected " + listView.SelectedIndex);
+
+        Print(5, "LocaHelper.AsTimeString", "90061 s = " + LocaHelper.AsTimeString(90061, true) + ", 3599 s = " + LocaHelper.AsTimeString(3599, true) + ", 90 min = " + LocaHelper.AsTimeString(90));
+        Print(6, "LocaHelper.AsExponentialString", LocaHelper.AsExponentialString(0.25, false) + ", " + LocaHelper.AsExponentialString(12345678, true) + ", " + LocaHelper.AsExponentialString(1.5, false, asMultiplier: true));
+        Print(7, "LocaHelper.AsTextNumberString", LocaHelper.AsTextNumberString(12345678, false) + ", " + LocaHelper.AsTextNumberString(4.2e66, false));
+
+        CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
+        LocaHelper.SupportedLanguages = new[] { "EN", "DE" };
+        string german = Application.systemLanguage + " -> " + LocaHelper.Culture.Name;
+        CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
+        LocaHelper.SupportedLanguages = new[] { "EN", "DE" };
+        Print(8, "LocaHelper.Culture", german + ", " + Application.systemLanguage + " -> " + LocaHelper.Culture.Name);
+        CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
+        LocaHelper.SupportedLanguages = null;
+
+        object translated = null;
+        phrase.ValueChanged += value => translated = value;
+        phrase.Phrase.Value = "AbbreviationHours";
+        string english = (string)translated;
+        localization.CurrentLanguage = "German";
+        Host.RunFrame(0.02f);
+        Print(9, "LocalizedStringDataProvider", "AbbreviationHours in English = " + english + ", in German (no data) = " + translated);
+        localization.CurrentLanguage = "English";
+
+        object formatted = null;
+        money.ValueChanged += value => formatted = value;
+        money.Number.Value = 9876543.0;
+        string asMoney = (string)formatted;
+        money.Number.Value = 42;
+        Print(10, "MoneyStringFormatter", "9876543.0 = " + asMoney + ", int 42 = \"" + formatted + "\"");
+
+        string fired = string.Empty;
+        enter.Command.Value = (Action)(() => fired += "enter ");
+        exit.Command.Value = (Action)(() => fired += "exit ");
+        rightClick.Command.Value = (Action)(() => fired += "right-click ");
+        enter.OnPointerEnter(new PointerEventData());
+        exit.OnPointerExit(new PointerEventData());
+        Print(11, "MouseEnterCommand / MouseExitCommand", "fired " + fired.Trim());
+        fired = string.Empty;
+        rightClick.OnPointerClick(new PointerEventData { button = PointerEventData.InputButton.Left });
+        rightClick.OnPointerClick(new PointerEventData { button = PointerEventData.InputButton.Right });
+        Print(12, "RightClickCommand", "left then right click fired: " + fired.Trim());
+
+        MusicManager.PlayMusic("Fail");
+        Print(13, "MusicManager.PlayMusic", "clip " + musicSource.clip.name + ", playing " + musicSource.isPlaying);
+
+        SaveInterface save = new PlayerPrefsSaveImpl();
+        save.SetString("hero", "Aldric");
+        save.SetInt("gold", 250);
+        Print(14, "PlayerPrefsSaveImpl", save.GetString("hero") + ", " + save.GetInt("gold") + ", missing: " + (save.GetString("none") ?? "null") + ", " + save.GetInt("none"));
+
+        GameObject pooled = PrefabPoolManager.PopInstance(coin);
+        string popped = "lit " + pooled.GetComponent<Glow>().Lit;
+        PrefabPoolManager.PushInstance(coin, pooled);
+        string parked = "lit " + pooled.GetComponent<Glow>().Lit + " at " + pooled.transform.position;
+        Print(15, "PrefabPoolManager", "popped " + popped + ", pushed " + parked + ", popped again same: " + (PrefabPoolManager.PopInstance(coin) == pooled));
+
+        Print(16, "RegisterWindowTarget", "WindowManager holds Shop -> " + WindowManager.Instance.Targets["Shop"].gameObject.name);
+
+        flight.CreateItem(new Purse { Amount = 100 });
+        RunFor(0.6f);
+        Print(17, "ResourceTransportItemsSetter", "100 gold flew as " + string.Join(" + ", flight.Landed) + ", bank " + flight.Bank.Amount + ", wallet " + flight.Wallet.Amount);
+
+        Purse from = new Purse { Amount = 50 };
+        Purse to = new Purse { Amount = 5 };
+        ResourceTransporter transporter = new ResourceTransporter();
+        string seen = null;
+        transporter.SetTransportStartedCallback((source, target, template, amount) => seen = "started with " + ((Purse)source).Amount + "/" + ((Purse)target).Amount);
+        transporter.TransportResource(from, to, from, 20);
+        Print(18, "ResourceTransporter", seen + ", then " + from.Amount + "/" + to.Amount);
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using Xunit;
+
+// The game's statics (scene, clock, saved preferences) are shared, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts each test in an empty scene with no saved preferences, as a fresh start of the game.
+/// </summary>
+public abstract class SceneTest
+{
+    protected SceneTest()
+    {
+        Host.Reset();
+        PlayerPrefs.DeleteAll();
+    }
+
+    protected static void RunFor(float seconds, float frame = 0.02f)
+    {
+        for (float time = 0; time < seconds - 0.0001f; time += frame)
+        {
+            Host.RunFrame(frame);
+        }
+    }
+}
