@@ -1,5 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using Fabric.Answers;
+using Fabric.Crashlytics;
+using Facebook.Unity;
+using Firebase.Analytics;
 using Lean;
 using MIDEVIA;
 using TMPro;
@@ -25,6 +31,18 @@ public static class Program
     private static void Print(int job, string name, string result)
     {
         Console.WriteLine("{0,2}. {1}: {2}", job, name, result);
+    }
+
+    /// <summary>
+    /// What each analytics stand-in received while the calls ran.
+    /// </summary>
+    private static string Received(GoogleAnalyticsV4 analytics, Action calls)
+    {
+        List<string>[] services = { analytics.Sent, FirebaseAnalytics.Sent, FB.Sent, Answers.Sent, Crashlytics.Sent };
+        string[] names = { "GA", "Firebase", "Facebook", "Answers", "Crashlytics" };
+        int[] before = services.Select(sent => sent.Count).ToArray();
+        calls();
+        return string.Join(" ", services.Select((sent, i) => sent.Count > before[i] ? names[i] + "[" + string.Join("; ", sent.Skip(before[i])) + "]" : null).Where(hits => hits != null));
     }
 
     public static void Main()
@@ -154,5 +172,65 @@ public static class Program
         transporter.SetTransportStartedCallback((source, target, template, amount) => seen = "started with " + ((Purse)source).Amount + "/" + ((Purse)target).Amount);
         transporter.TransportResource(from, to, from, 20);
         Print(18, "ResourceTransporter", seen + ", then " + from.Amount + "/" + to.Amount);
+    
+        // The tracking side starts: the Updater creates the TrackingManager on the analytics object.
+        GameObject updater = new GameObject("Updater");
+        GoogleAnalyticsV4 analytics = updater.AddComponent<GoogleAnalyticsV4>();
+        updater.AddComponent<Updater>();
+        TrackingManager tracking = Tracking.Manager;
+        Console.WriteLine();
+
+        tracking.SetCustomData("BossDefeated", "UserBucket", "B");
+        tracking.SetCustomData("BossDefeated", "PremiumSpent", 25);
+        tracking.SetCustomData("BossDefeated", "boss", "Wyvern");
+        Print(19, "TrackEvent", Received(analytics, () => tracking.TrackEvent("BossDefeated", "GameProgress", "Wyvern", 1)));
+        Print(20, "IAPTransaction, PurchaseValidated", Received(analytics, () =>
+        {
+            tracking.SetUserId("player-42");
+            tracking.IAPTransaction("GemPackageTier3", 500, "order-77", 250, "Sword");
+            tracking.PurchaseValidated("GemPackageTier3", "order-77", "USD", 3.0);
+        }));
+        Print(21, "VideoTransaction, OfferwallTransaction, TrackTenCentRevenue", Received(analytics, () =>
+        {
+            tracking.VideoTransaction("DailyDeal");
+            tracking.OfferwallTransaction(30);
+            tracking.TrackTenCentRevenue();
+        }) + " tencents=" + PlayerPrefs.GetInt(TrackingManager.TEN_CENTS_REVENUE_KEY));
+        Print(22, "GemsTransaction, LoreTransaction, CurrencyRewarded, LevelResetReward", Received(analytics, () =>
+        {
+            tracking.GemsTransaction("Sword", 40);
+            tracking.LoreTransaction("Forge", 12);
+            tracking.CurrencyRewarded("Gold", 500);
+            tracking.LevelResetReward("Gems", 30);
+        }));
+        Print(23, "user and screen properties", Received(analytics, () =>
+        {
+            tracking.TrackScreen("Castle");
+            tracking.TrackEventLevel("Siege", 2);
+            tracking.TrackAuthMethod("Guest");
+            tracking.TrackUnbiasedTime("1200");
+            tracking.SetUserProperty("Guild", "Ravens");
+            tracking.SetPremiumBucket("B");
+            tracking.SetPromoState(1);
+            tracking.StartEvent("Siege");
+        }));
+        Print(24, "ClickIAPButton, PresentPromotion, ClickPromotion, ClickBuyPromotionButton", Received(analytics, () =>
+        {
+            tracking.ClickIAPButton("GemPackageTier3");
+            tracking.PresentPromotion("StarterBundle");
+            tracking.ClickPromotion(true, "StarterBundle");
+            tracking.ClickBuyPromotionButton("StarterBundle");
+        }));
+        Print(25, "timing, exception, tutorial, app, ads, session", Received(analytics, () =>
+        {
+            tracking.TrackTiming("Load", "Castle", 1800);
+            tracking.TrackException("Map missing", false, new InvalidOperationException("Map missing"));
+            tracking.TutorialStart();
+            tracking.TutorialEnd();
+            tracking.AppOpened();
+            tracking.TrackFirstAdAvailable(4.5f);
+            tracking.IntersititialVideoTransaction();
+        }));
+        Print(26, "UpdateFirstDayTracking", "10 s of frames: " + Received(analytics, () => RunFor(10.1f)));
     }
 }

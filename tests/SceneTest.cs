@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using MIDEVIA;
 using UnityEngine;
 using Xunit;
 
@@ -5,7 +7,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Starts each test in an empty scene with no saved preferences, as a fresh start of the game.
+/// Starts each test in an empty scene with no saved preferences and no remote values, as a fresh
+/// start of the game.
 /// </summary>
 public abstract class SceneTest
 {
@@ -13,6 +16,7 @@ public abstract class SceneTest
     {
         Host.Reset();
         PlayerPrefs.DeleteAll();
+        Constants.Instance.SetRemoteValues(new Dictionary<string, string>());
     }
 
     protected static void RunFor(float seconds, float frame = 0.02f)

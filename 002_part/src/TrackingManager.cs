@@ -136,7 +136,7 @@ public class TrackingManager {
 
 		// A key is added only while the dictionary holds at most 10 entries, so up to 11 keys can
 		// be stored. Keys that are already present are always overwritten.
-		if (eventData.Count <= 10) { // Event names are limited to 10 dimensions
+		if (eventData.Count <= 10 || eventData.ContainsKey(key)) { // Event names are limited to 10 dimensions
 			eventData[key] = value;
 		}
 
