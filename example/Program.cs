@@ -20,11 +20,11 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
-    private static void RunFor(float seconds)
+    private static void RunFor(float seconds, float frame = 0.02f)
     {
-        for (float time = 0; time < seconds; time += 0.02f)
+        for (float time = 0; time < seconds; time += frame)
         {
-            Host.RunFrame(0.02f);
+            Host.RunFrame(frame);
         }
     }
 
@@ -232,5 +232,101 @@ public static class Program
             tracking.IntersititialVideoTransaction();
         }));
         Print(26, "UpdateFirstDayTracking", "10 s of frames: " + Received(analytics, () => RunFor(10.1f)));
+    
+        // The gem shop starts: Ingame creates the contexts; the game's server hands in a catalog.
+        PremiumManager.SetInventory(Catalog.Products, Catalog.BoosterPacks);
+        PremiumManager.SetPromotion("KredsPackage", new List<string> { "StarterBundle" }, 3 * 24 * 3600);
+        PremiumManager.SetDailyReward("DailyFree|Free gems|Sprites/GiftIcon|25", 20 * 3600);
+        PremiumManager.CurrentPremiumCurrency = 40;
+        Constants.Instance.SetRemoteValues(new Dictionary<string, string> { { "TimeToCrossPromo", "5" } });
+        Ingame ingame = new GameObject("Ingame").AddComponent<Ingame>();
+        MetaContext meta = ingame.MetaContext;
+        IAPPopupContext shop = meta.IAPPopupContext;
+        Host.RunFrame(0.02f);
+        Console.WriteLine();
+
+        Print(27, "gem packages", string.Join(", ", shop.GemPackages.Select(pack => pack.ProductName + " " + pack.Price + " Kreds -> " + pack.RewardAmount + " gems +" + pack.FreePercent * 100 + "%" + (pack.ExtraBadge != null ? " [" + pack.ExtraBadge + " " + pack.BadgeColor + "]" : string.Empty))));
+        Print(28, "special deal KredsPackage", Deal(shop));
+        foreach (string type in new[] { "PremiumPackage", "WebLink", "Sale" })
+        {
+            PremiumManager.SetPromotion(type, new List<string> { Catalog.Promoted[type] }, 10 * 3600);
+            Host.RunFrame(0.02f);
+            Print(28, "special deal " + type, Deal(shop));
+        }
+        PremiumManager.SetPromotion("Sale", new List<string>(), 0);
+        Host.RunFrame(0.02f);
+        Print(28, "no promotion", "deal " + (shop.CurrentSpecialDeal == null ? "none" : shop.CurrentSpecialDeal.ProductName));
+
+        string daily = shop.CurrentDailyDeal.LocalizedName + " (" + shop.CurrentDailyDeal.Icon + ")";
+        PremiumManager.SetDailyReward("DailyVideo|Video gems|Sprites/VideoIcon|10", 3600);
+        Host.RunFrame(0.02f);
+        string video = shop.CurrentDailyDeal == null ? "none, no ad available" : shop.CurrentDailyDeal.ProductName;
+        meta.EnableFriends = true;
+        PremiumManager.SetDailyReward("DailyFree|Free gems|Sprites/GiftIcon|25", 20 * 3600);
+        Host.RunFrame(0.02f);
+        string friends = shop.CurrentDailyDeal == null ? "none" : shop.CurrentDailyDeal.ProductName;
+        PremiumManager.SetDailyReward("DailyRate|Rate us|Sprites/StarIcon|TimeWarp2h", 20 * 3600);
+        RunFor(1);
+        Print(29, "daily deal", daily + "; DailyVideo: " + video + "; DailyFree with friends: " + friends + "; DailyRate with friends: " + shop.CurrentDailyDeal.LocalizedName + ", " + shop.RemainingTimeString + " left");
+
+        ingame.CoreModel.FTUEManager.FTUECompleted = true;
+        string before = "visible " + shop.CrossPromoVisible;
+        RunFor(5);
+        string after = "visible " + shop.CrossPromoVisible;
+        shop.OnOpenCrossPromo();
+        string popup = "popup " + meta.CrossPromoPopup;
+        shop.OnCrossPromoLink();
+        Print(31, "cross promo", "tutorial done: " + before + ", after 5 s: " + after + ", opened: " + popup + ", link: " + Application.OpenedURLs.Last() + ", then visible " + shop.CrossPromoVisible);
+
+        shop.NotEnoughPremium("ClickSmallBundle", 120);
+        Print(32, "NotEnoughPremium", "shop open " + meta.IAPPopupVisible + " for \"" + shop.LastPremiumName + "\" at " + shop.LastPremiumPrice + " gems, " + shop.LastPremiumPriceDifference + " missing");
+
+        PremiumManager.SetPromotion("KredsPackage", new List<string> { "StarterBundle" }, 10 * 3600);
+        Host.RunFrame(0.02f);
+        string blinking = "blink " + shop.BlinkSpecialDeal;
+        Print(33, "OnPromotionOpened", Received(analytics, () => shop.OnPromotionOpened()) + "; item shop open " + meta.ItemShopVisible + " on " + meta.ActivePremiumTab);
+        Host.RunFrame(1);
+        string opened = "blink " + shop.BlinkSpecialDeal;
+        RunFor(7200, 60);
+        Print(30, "countdown and blink", "deal " + shop.RemainingTimeString + ", " + blinking + ", after opening " + opened + ", 2 h later blink " + shop.BlinkSpecialDeal);
+
+        PremiumManager.SetPromotion("Sale", new List<string> { Catalog.Promoted["Sale"] }, 10 * 3600);
+        Host.RunFrame(0.02f);
+        ((IAPPopupContext.Sale)shop.CurrentSpecialDeal).OnPopupClicked();
+        string sale = "Sale " + ((IAPPopupContext.Sale)shop.CurrentSpecialDeal).ActionPopup + ": item shop open " + meta.ItemShopVisible + " on tab " + meta.ActivePremiumTab;
+        PremiumManager.SetPromotion("WebLink", new List<string> { Catalog.Promoted["WebLink"] }, 10 * 3600);
+        Host.RunFrame(0.02f);
+        meta.OnIAPClicked();
+        ((IAPPopupContext.WebLinkDeal)shop.CurrentSpecialDeal).OnAddressClicked();
+        string webLink = "web link opens " + Application.OpenedURLs.Last() + ", page button: " + Application.EvaluatedScripts.Last();
+        shop.OnClose();
+        int gems = PremiumManager.CurrentPremiumCurrency;
+        shop.CurrentDailyDeal.OnRateClicked();
+        string rate = "rate: +" + (PremiumManager.CurrentPremiumCurrency - gems) + " gems, opens " + Application.OpenedURLs.Last();
+        shop.CurrentDailyDeal.OnFeedbackClicked();
+        string feedback = "feedback opens " + Application.OpenedURLs.Last();
+        gems = PremiumManager.CurrentPremiumCurrency;
+        IAPPopupContext.DailyDealReward videoReward = new IAPPopupContext.DailyDealReward("DailyVideo|Video gems|Sprites/VideoIcon|10", shop);
+        videoReward.OnRewardValidated();
+        videoReward.OnRewardValidated();
+        Print(34, "deal actions", sale + "; " + webLink + "; " + rate + "; " + feedback + "; video validated twice: +" + (PremiumManager.CurrentPremiumCurrency - gems) + " gems");
+
+        gems = PremiumManager.CurrentPremiumCurrency;
+        shop.GemPackages[1].OnPurchaseClicked();
+        string unpaid = "GemPackageTier2 through the store: unpaid, gems " + gems + " -> " + PremiumManager.CurrentPremiumCurrency;
+        PremiumManager.SetPromotion("PremiumPackage", new List<string> { Catalog.Promoted["PremiumPackage"] }, 10 * 3600);
+        Host.RunFrame(0.02f);
+        PremiumItemPurchaseContext item = ((IAPPopupContext.PremiumPackageDeal)shop.CurrentSpecialDeal).PurchaseItemContext;
+        Print(35, "purchases", unpaid + "; " + item.ProductName + " for " + item.FinalPrice + " gems: " + Received(analytics, () => item.OnPurchaseClicked()) + " gems left " + PremiumManager.CurrentPremiumCurrency);
+    }
+
+    private static string Deal(IAPPopupContext shop)
+    {
+        IAPPopupContext.SpecialDeal deal = shop.CurrentSpecialDeal;
+        IAPPopupContext.PackageDeal package = deal as IAPPopupContext.PackageDeal;
+        return deal.ProductName + " \"" + deal.LocalizedName + "\" \"" + deal.Description + "\" header " + deal.HeaderText + ", icon " + deal.Icon + ", button " + deal.ButtonLabel
+            + (deal.Bundle != null ? ", bundle of " + deal.Bundle.Value : string.Empty)
+            + (package != null ? ", worth " + package.PackageWorth + " (total " + package.TotalWorth + ")" : string.Empty)
+            + ", " + deal.FreeFormat + " " + deal.FreePercent * 100 + "%";
     }
 }

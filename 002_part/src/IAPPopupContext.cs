@@ -1803,14 +1803,21 @@ public class IAPPopupContext : Context
 
     private bool webLinkButtonActive = false;
 
+    /// <summary>
+    /// Puts an invisible button over the deal's link on the web page, which opens the deal's
+    /// address.
+    /// </summary>
     private void webLinkPromoOpened()
     {
-
+        WebLinkDeal webLink = CurrentSpecialDeal as WebLinkDeal;
+        Application.ExternalEval(string.Format("var b=document.createElement('button');b.id='{0}';b.style.cssText={1};b.onclick=function(){{window.open('{2}','_blank');}};document.body.appendChild(b);", WEBLINKBUTTON_ID, WEBLINKBUTTON_CSS, webLink.Address));
+        webLinkButtonActive = true;
     }
 
     private void webLinkPromoClosed()
     {
-
+        Application.ExternalEval(string.Format("var b=document.getElementById('{0}');if(b)b.parentNode.removeChild(b);", WEBLINKBUTTON_ID));
+        webLinkButtonActive = false;
     }
 
     public void OpenIAPShop()
