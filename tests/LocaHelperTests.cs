@@ -88,6 +88,14 @@ public class LocaHelperTests : SceneTest
             CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
             LocaHelper.SupportedLanguages = new[] { "EN", "DE" };
             Assert.Equal("en-US", LocaHelper.Culture.Name);
+
+            // The system language is the language that the culture belongs to.
+            CultureInfo.CurrentUICulture = new CultureInfo("zh-CN");
+            Assert.Equal("ZH", LocaHelper.Get2LetterISOCodeFromSystemLanguage());
+            CultureInfo.CurrentUICulture = new CultureInfo("nb-NO");
+            Assert.Equal("NO", LocaHelper.Get2LetterISOCodeFromSystemLanguage());
+            CultureInfo.CurrentUICulture = new CultureInfo("hr-HR");
+            Assert.Equal("SH", LocaHelper.Get2LetterISOCodeFromSystemLanguage());
         }
         finally
         {

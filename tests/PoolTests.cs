@@ -46,6 +46,7 @@ public class PoolTests : SceneTest
     private class Coins : ResourceTransportItemsSetter<Gold>
     {
         public bool Animate = true;
+        public float Stagger;
         public List<string> Calls = new List<string>();
         public List<Transform> Flying = new List<Transform>();
 
@@ -67,7 +68,7 @@ public class PoolTests : SceneTest
         protected override float DoPopulateSequence(Sequence seq, Transform instance, Gold data)
         {
             Flying.Add(instance);
-            return 0.3f;
+            return 0.3f + Stagger * (Flying.Count - 1);
         }
 
         protected override void OnSendCallback(Gold data, double amount)
@@ -129,6 +130,22 @@ public class PoolTests : SceneTest
     }
 
     [Fact]
+    public void PrefabPoolManagerHandsOutCopiesBoundToTheirOwnParts()
+    {
+        new GameObject("Pool").AddComponent<PrefabPoolManager>();
+        GameObject prefab = new GameObject("Prefab");
+        Image image = prefab.AddComponent<Image>();
+        prefab.AddComponent<ImageSpriteSetter>();
+        Sprite coin = new Sprite();
+
+        GameObject copy = PrefabPoolManager.PopInstance(prefab);
+        copy.GetComponent<ImageSpriteSetter>().Data.Value = coin;
+
+        Assert.Same(coin, copy.GetComponent<Image>().sprite);
+        Assert.Null(image.sprite);
+    }
+
+    [Fact]
     public void PrefabPoolManagerCreatesAndDestroysButtonsWhenAskedNotToPoolThem()
     {
         PrefabPoolManager pool = new GameObject("Pool").AddComponent<PrefabPoolManager>();
@@ -172,17 +189,32 @@ public class PoolTests : SceneTest
     }
 
     [Fact]
-    public void ResetInstancesStopsTheFlightsAndParksTheItems()
+    public void ResetInstancesAfterTheFirstArrivalStopsTheFlightAndParksEachItemOnce()
     {
         Coins setter = coins();
+        setter.Stagger = 0.15f;
 
-        setter.CreateItem(new Gold { Amount = 8 });
+        setter.CreateItem(new Gold { Amount = 100 });
+        RunFor(0.34f);
         setter.ResetInstances();
         RunFor(0.4f);
 
-        Assert.Equal(new[] { "send 8" }, setter.Calls);
+        Assert.Equal(new[] { "send 100", "17" }, setter.Calls);
         Assert.Equal(2, setter.Flying.Count);
         Assert.All(setter.Flying, item => Assert.Equal(new Vector3(10000, 10000, 10000), item.position));
+        setter.CreateItem(new Gold { Amount = 100 });
+        Assert.Equal(4, setter.Flying.Count);
+    }
+
+    [Fact]
+    public void DestroyingTheSetterDestroysItsItems()
+    {
+        Coins setter = coins();
+        setter.CreateItem(new Gold { Amount = 8 });
+
+        Object.Destroy(setter);
+
+        Assert.All(setter.Flying, item => Assert.True(item.GetComponent<Image>() == null));
     }
 
     [Fact]

@@ -87,7 +87,7 @@ namespace MIDEVIA
             {
                 foreach (var instance in instances)
                 {
-                    Destroy(instance);
+                    Destroy(instance.gameObject);
                 }
                 instances.Clear();
                 instances = null;
@@ -178,11 +178,8 @@ namespace MIDEVIA
                     {
                         seq.InsertCallback(duration, () => { pushInstance(instance); });
                     }
-
-                    // This is added once per item, but Remove on an entry that is already gone
-                    // does nothing.
-                    seq.AppendCallback(() => { sequences.Remove(seq); });
                 }
+                seq.AppendCallback(() => { sequences.Remove(seq); });
             }
             else
             {

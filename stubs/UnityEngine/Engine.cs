@@ -131,16 +131,25 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The language of the process's UI culture, where Unity reads the device's language.
+        /// The language that the process's UI culture belongs to, where Unity reads the device's
+        /// language; Norwegian and the Serbo-Croatian languages are one language each, as in Unity.
         /// </summary>
         public static SystemLanguage systemLanguage
         {
             get
             {
                 CultureInfo culture = CultureInfo.CurrentUICulture;
+                while (culture.Parent.Name != "")
+                {
+                    culture = culture.Parent;
+                }
+                switch (culture.Name)
+                {
+                    case "nb": case "nn": case "no": return SystemLanguage.Norwegian;
+                    case "hr": case "sr": case "bs": return SystemLanguage.SerboCroatian;
+                }
                 SystemLanguage language;
-                string name = (culture.IsNeutralCulture ? culture : culture.Parent).EnglishName;
-                return Enum.TryParse(name, out language) ? language : SystemLanguage.Unknown;
+                return Enum.TryParse(culture.EnglishName, out language) ? language : SystemLanguage.Unknown;
             }
         }
 

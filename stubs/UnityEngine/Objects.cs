@@ -14,18 +14,85 @@ namespace UnityEngine
         public string name { get; set; }
 
         /// <summary>
-        /// Copies the object with its children and components, as Unity copies a prefab. Copied
-        /// components keep their field values.
+        /// Copies the object with its children and components, as Unity copies a prefab. A copied
+        /// component keeps what Unity's serializer keeps, its public fields, with references into
+        /// the copied hierarchy pointed at the copies; its other fields are as a new component has them.
         /// </summary>
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             Component component = original as Component;
             GameObject source = component != null ? component.gameObject : original as GameObject;
-            GameObject copy = source.Copy(null);
+            Dictionary<Object, Object> copies = new Dictionary<Object, Object>();
+            GameObject copy = source.Copy(null, copies);
+            foreach (KeyValuePair<Object, Object> pair in copies.Where(p => p.Key is Component))
+            {
+                CopyFields(pair.Key, pair.Value, copies);
+            }
             copy.transform.position = position;
             copy.transform.rotation = rotation;
             copy.AwakeActive();
             return component != null ? (T)(object)copy.components[source.components.IndexOf(component)] : (T)(object)copy;
+        }
+
+        private static void CopyFields(object source, object target, Dictionary<Object, Object> copies)
+        {
+            for (Type type = source.GetType(); type != typeof(MonoBehaviour) && type != typeof(Component) && type != typeof(object); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsInitOnly && IsKept(field.FieldType))
+                    {
+                        field.SetValue(target, CopyValue(field.GetValue(source), copies));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Values, strings, engine objects, lists of them and the game's serializable classes.
+        /// </summary>
+        private static bool IsKept(Type type)
+        {
+            Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+            if (element != null)
+            {
+                return IsKept(element);
+            }
+            return type.IsValueType || type == typeof(string) || typeof(Object).IsAssignableFrom(type) || ((type.Attributes & TypeAttributes.Serializable) != 0 && type.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(type));
+        }
+
+        private static object CopyValue(object value, Dictionary<Object, Object> copies)
+        {
+            Object copy;
+            if (value is Object)
+            {
+                return copies.TryGetValue((Object)value, out copy) ? copy : value;
+            }
+            if (value is System.Collections.IList)
+            {
+                System.Collections.IList source = (System.Collections.IList)value;
+                System.Collections.IList list = value is Array ? Array.CreateInstance(value.GetType().GetElementType(), source.Count) : (System.Collections.IList)Activator.CreateInstance(value.GetType());
+                for (int i = 0; i < source.Count; i++)
+                {
+                    object item = CopyValue(source[i], copies);
+                    if (value is Array)
+                    {
+                        list[i] = item;
+                    }
+                    else
+                    {
+                        list.Add(item);
+                    }
+                }
+                return list;
+            }
+            if (value == null || value.GetType().IsValueType || value is string)
+            {
+                return value;
+            }
+            object instance = Activator.CreateInstance(value.GetType());
+            CopyFields(value, instance, copies);
+            return instance;
         }
 
         /// <summary>
@@ -150,25 +217,25 @@ namespace UnityEngine
             }
         }
 
-        internal GameObject Copy(Transform parent)
+        /// <summary>
+        /// Copies the hierarchy with new components, and notes each copy against its original.
+        /// </summary>
+        internal GameObject Copy(Transform parent, Dictionary<Object, Object> copies)
         {
             GameObject copy = new GameObject(this.name) { activeSelf = this.activeSelf };
+            copies[this] = copy;
+            copies[this.transform] = copy.transform;
             copy.transform.SetParent(parent);
             copy.transform.localPosition = this.transform.localPosition;
             copy.transform.rotation = this.transform.rotation;
             copy.transform.localScale = this.transform.localScale;
             foreach (Component component in this.components.Skip(1))
             {
-                Component clone = component.Clone();
-                if (clone is MonoBehaviour)
-                {
-                    ((MonoBehaviour)clone).awoken = ((MonoBehaviour)clone).started = false;
-                }
-                copy.attach(clone);
+                copies[component] = copy.attach((Component)Activator.CreateInstance(component.GetType(), true));
             }
             foreach (Transform child in this.transform.children)
             {
-                child.gameObject.Copy(copy.transform);
+                child.gameObject.Copy(copy.transform, copies);
             }
             return copy;
         }
@@ -217,11 +284,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>()
         {
             return this.gameObject.GetComponentInChildren<T>();
-        }
-
-        internal Component Clone()
-        {
-            return (Component)this.MemberwiseClone();
         }
     }
 
