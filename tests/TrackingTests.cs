@@ -102,6 +102,7 @@ public class TrackingTests : SceneTest
     {
         Updater.Instance.PlatformManager.SetStorePrice("GemPackageTier2", 4990000, "EUR");
         tracking.IAPTransaction("GemPackageTier2", 500, "order-1", 110, "Sword");
+        tracking.PurchaseValidated("GemPackageTier2", "order-1", "EUR", 4.99);
         tracking.SetUserId("00000000-0000-0000-0000-000000000001");
         tracking.IAPTransaction("GemPackageTier2", 500, "order-2", 110, "Sword");
         tracking.PurchaseValidated("GemPackageTier2", "order-2", "EUR", 4.99);
@@ -118,6 +119,21 @@ public class TrackingTests : SceneTest
         Assert.Equal("LogPurchase 4.99 EUR", FB.Sent.Last());
         Assert.Equal("LogEvent purchase_validated transaction_id:string=order-3 value:double=4.99 currency:string=EUR", lastFirebase);
         Assert.Equal(250, PlayerPrefs.GetInt(TrackingManager.TEN_CENTS_REVENUE_KEY));
+    }
+
+    [Fact]
+    public void HitsCarryOnlyTheDimensionsAndMetricsSetForThem()
+    {
+        tracking.SetUserId("player-7");
+        tracking.SetCustomData("Quest", "PremiumEarned", 5);
+        tracking.TrackEvent("Quest");
+        tracking.GemsTransaction("Sword", 40);
+        tracking.LoreTransaction("Forge", 12);
+        tracking.IAPTransaction("GemPackageTier2", 500, "order-1", 110, "Sword");
+        tracking.IAPTransaction("GemPackageTier1", 120, "order-2", 0, null);
+
+        Assert.Equal("Event action=LoreSpent category=GameProgress label=Forge value=12", analytics.Sent[3]);
+        Assert.Equal("Item category=IAP transaction=order-2 name=GemPackageTier1 sku=GemPackageTier1 price=0.012 quantity=1", analytics.Sent[6]);
     }
 
     [Fact]
@@ -158,7 +174,7 @@ public class TrackingTests : SceneTest
     }
 
     [Fact]
-    public void VideosFallBackToAHundredAndTheOfferwallToSixWithoutRemoteValues()
+    public void VideosFallBackToAHundredWithoutRemoteValuesAndTheOfferwallCountsByItsRemoteValue()
     {
         for (int video = 0; video < 99; video++)
         {
@@ -216,7 +232,7 @@ public class TrackingTests : SceneTest
         }, FirebaseAnalytics.Sent);
         Assert.Equal("Screen screen=Map", analytics.Sent[1]);
         Assert.Contains("action=UserBucketSet category=Monetization label=B", analytics.Sent[2]);
-        Assert.EndsWith("dimension2=2", analytics.Sent[3]);
+        Assert.Equal("Event action=PromoStateSet category=Monetization label= value=0 dimension2=2", analytics.Sent[3]);
     }
 
     [Fact]

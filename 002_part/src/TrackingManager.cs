@@ -32,12 +32,6 @@ public class TrackingManager {
 
 	private Dictionary<string,Dictionary<string,object>> currentEventData = new Dictionary<string, Dictionary<string, object>>();
 
-	private EventHitBuilder eventHitBuilder = new EventHitBuilder();
-	private AppViewHitBuilder appViewHitBuilder = new AppViewHitBuilder();
-	private TimingHitBuilder timingHitBuilder = new TimingHitBuilder();
-	private ItemHitBuilder itemHitBuilder = new ItemHitBuilder();
-	private TransactionHitBuilder transactionHitBuilder = new TransactionHitBuilder();
-
 	/// <summary>
 	/// Google Analytics starts its session before Facebook init begins. Facebook events are held
 	/// back until OnFacebookInitialized succeeds.
@@ -57,11 +51,11 @@ public class TrackingManager {
 	private bool isFacebookInitialized = false;
 
 	/// <summary>
-	/// The builders are shared instances that are reset on each access. This stops fields from a
-	/// previous hit leaking into the next, but a builder must not be held across calls.
+	/// Each access gives a new builder with its plain fields reset. This stops fields, custom
+	/// dimensions and metrics of a previous hit leaking into the next.
 	/// </summary>
 	private EventHitBuilder EventHitBuilder {
-		get { return eventHitBuilder
+		get { return new EventHitBuilder()
 				.SetEventAction(string.Empty)
 				.SetEventCategory(string.Empty)
 				.SetEventLabel(string.Empty)
@@ -70,11 +64,11 @@ public class TrackingManager {
 	}
 
 	private AppViewHitBuilder AppViewHitBuilder {
-		get { return appViewHitBuilder.SetScreenName (null); }
+		get { return new AppViewHitBuilder().SetScreenName (null); }
 	}
 
 	private TimingHitBuilder TimingHitBuilder {
-		get { return timingHitBuilder
+		get { return new TimingHitBuilder()
 				.SetTimingCategory(string.Empty)
 				.SetTimingInterval(0)
 				.SetTimingLabel(string.Empty)
@@ -83,7 +77,7 @@ public class TrackingManager {
 	}
 
 	private ItemHitBuilder ItemHitBuilder {
-		get { return itemHitBuilder
+		get { return new ItemHitBuilder()
 				.SetCategory(string.Empty)
 				.SetTransactionID(string.Empty)
 				.SetName(string.Empty)
@@ -94,7 +88,7 @@ public class TrackingManager {
 	}
 
 	private TransactionHitBuilder TransactionHitBuilder {
-		get { return transactionHitBuilder
+		get { return new TransactionHitBuilder()
 				.SetTransactionID(string.Empty)
 				.SetRevenue(0.0)
 				// Currency code is required if there is revenue associated with the transaction
@@ -666,12 +660,10 @@ public class TrackingManager {
 	}
 
 	public void PurchaseValidated(string productName, string transactionId, string currency, double priceValue) {
-		// This throws if SetUserId has not been called yet, because the check sits outside the try
-		// block.
-		if (userId.Equals ("00000000-0000-0000-0000-000000000001"))
-			return; //don't track our test users
-		
         try {
+			if (userId.Equals ("00000000-0000-0000-0000-000000000001"))
+				return; //don't track our test users
+
 			Parameter[] parameters = new Parameter[] {
 				new Parameter (FirebaseAnalytics.ParameterTransactionId, transactionId ?? "-"),
 				new Parameter (FirebaseAnalytics.ParameterValue, priceValue),
