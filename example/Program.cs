@@ -237,7 +237,7 @@ public static class Program
         PremiumManager.SetInventory(Catalog.Products, Catalog.BoosterPacks);
         PremiumManager.SetPromotion("KredsPackage", new List<string> { "StarterBundle" }, 3 * 24 * 3600);
         PremiumManager.SetDailyReward("DailyFree|Free gems|Sprites/GiftIcon|25", 20 * 3600);
-        PremiumManager.CurrentPremiumCurrency = 40;
+        PremiumManager.CurrentPremiumCurrency = 50;
         Constants.Instance.SetRemoteValues(new Dictionary<string, string> { { "TimeToCrossPromo", "5" } });
         Ingame ingame = new GameObject("Ingame").AddComponent<Ingame>();
         MetaContext meta = ingame.MetaContext;
@@ -305,11 +305,7 @@ public static class Program
         string rate = "rate: +" + (PremiumManager.CurrentPremiumCurrency - gems) + " gems, opens " + Application.OpenedURLs.Last();
         shop.CurrentDailyDeal.OnFeedbackClicked();
         string feedback = "feedback opens " + Application.OpenedURLs.Last();
-        gems = PremiumManager.CurrentPremiumCurrency;
-        IAPPopupContext.DailyDealReward videoReward = new IAPPopupContext.DailyDealReward("DailyVideo|Video gems|Sprites/VideoIcon|10", shop);
-        videoReward.OnRewardValidated();
-        videoReward.OnRewardValidated();
-        Print(34, "deal actions", sale + "; " + webLink + "; " + rate + "; " + feedback + "; video validated twice: +" + (PremiumManager.CurrentPremiumCurrency - gems) + " gems");
+        Print(34, "deal actions", sale + "; " + webLink + "; " + rate + "; " + feedback);
 
         gems = PremiumManager.CurrentPremiumCurrency;
         shop.GemPackages[1].OnPurchaseClicked();

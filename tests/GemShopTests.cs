@@ -133,6 +133,10 @@ public class GemShopTests : SceneTest
         PremiumManager.SetPromotion("WebLink", new List<string>(), 0);
         Host.RunFrame(0.02f);
         Assert.Null(shop.CurrentSpecialDeal);
+        promote<IAPPopupContext.SpecialDeal>("WebLink", "Community");
+        PremiumManager.SetPromotion("WebLink", null, 0);
+        Host.RunFrame(0.02f);
+        Assert.Null(shop.CurrentSpecialDeal);
     }
 
     [Theory]
@@ -388,10 +392,13 @@ public class GemShopTests : SceneTest
         shop.CurrentDailyDeal.OnFeedbackClicked();
         Assert.Equal("https://feedback-link.example/game", Application.OpenedURLs.Last());
 
-        IAPPopupContext.DailyDealReward video = new IAPPopupContext.DailyDealReward("DailyVideo|Video|Sprites/Video|10", shop);
-        video.OnRewardValidated();
-        video.OnRewardValidated();
+        Updater.Instance.PlatformManager.SetAdAvailable("DailyDeal");
+        daily("DailyVideo|Video|Sprites/Video|10");
+        shop.CurrentDailyDeal.OnRewardValidated();
+        shop.CurrentDailyDeal.OnRewardValidated();
         Assert.Equal(150, PremiumManager.CurrentPremiumCurrency);
+        // Free claims spend no gems.
+        Assert.DoesNotContain(FirebaseAnalytics.Sent, hit => hit.StartsWith("LogEvent spend_virtual_currency"));
     }
 
     [Fact]

@@ -19,6 +19,10 @@ public class GemPurchaseRewardContext : BasePurchaseRewardContext
         }
 
         PremiumManager.CurrentPremiumCurrency += (int)this.FinalRewardAmount - this.FinalPrice;
-        Tracking.Manager.GemsTransaction(this.ProductName, this.FinalPrice);
+        // Free claims spend no gems, so only a paid claim reports a spend.
+        if (this.FinalPrice > 0)
+        {
+            Tracking.Manager.GemsTransaction(this.ProductName, this.FinalPrice);
+        }
     }
 }

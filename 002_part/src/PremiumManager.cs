@@ -52,13 +52,13 @@ public static class PremiumManager
     public static string CurrentDailyReward { get; private set; }
 
     /// <summary>
-    /// Gets the type of the current promotion, empty while no product is promoted.
+    /// Gets the type of the current promotion, empty while no product is promoted or no list is set.
     /// </summary>
     public static string CurrentPromotionType
     {
         get
         {
-            return CurrentPromotedProducts.Count > 0 ? promotionType : string.Empty;
+            return CurrentPromotedProducts != null && CurrentPromotedProducts.Count > 0 ? promotionType : string.Empty;
         }
     }
 
