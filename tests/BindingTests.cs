@@ -53,14 +53,16 @@ public class BindingTests : SceneTest
         Image image = icon.AddComponent<Image>();
         ImageSpriteSetter setter = icon.AddComponent<ImageSpriteSetter>();
         Sprite coin = new Sprite { name = "Coin" };
+        image.color = new Color(1, 1, 1, 0.5f);
 
         setter.Data.Value = coin;
         Assert.Same(coin, image.sprite);
+        Assert.Equal(0.5f, image.color.a);
         setter.Data.Value = null;
         Assert.Null(image.sprite);
         Assert.Equal(0, image.color.a);
         setter.Data.Value = new Sprite();
-        Assert.Equal(1, image.color.a);
+        Assert.Equal(0.5f, image.color.a);
     }
 
     [Fact]

@@ -213,8 +213,10 @@ public class PoolTests : SceneTest
         setter.CreateItem(new Gold { Amount = 8 });
 
         Object.Destroy(setter);
+        RunFor(0.4f);
 
         Assert.All(setter.Flying, item => Assert.True(item.GetComponent<Image>() == null));
+        Assert.Equal(new[] { "send 8" }, setter.Calls);
     }
 
     [Fact]

@@ -36,6 +36,12 @@ namespace MIDEVIA
 
             this.Flash.ValueChanged -= this.OnFlash;
             this.RemoveBinding(this.Flash);
+
+            if (sequence != null)
+            {
+                sequence.Kill(false);
+                sequence = null;
+            }
         }
 
         protected void OnFlash(object o)
@@ -46,6 +52,11 @@ namespace MIDEVIA
             // Only a true value starts a blink. A false value leaves any running blink alone.
             if (newValue)
             {
+                // A new blink replaces a running one, so the old one's last callback cannot stop it.
+                if (sequence != null)
+                {
+                    sequence.Kill(false);
+                }
                 this.Target.color = OkColor;
                 this.sequence = DOTween.Sequence();
                 // Each tween runs from the fail color to the fail color over 0.05 s, so it only

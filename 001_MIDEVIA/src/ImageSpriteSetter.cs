@@ -26,7 +26,7 @@ namespace MIDEVIA
 			}
 			else if (newValue != null)
 			{
-				if (Target.color.a != alpha)
+				if (color.a == 0)
 				{
 					Target.color = new Color(color.r, color.g, color.b, alpha);
 				}

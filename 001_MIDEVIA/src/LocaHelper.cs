@@ -351,7 +351,7 @@ namespace MIDEVIA
                 case SystemLanguage.Afrikaans: result = "AF"; break;
                 case SystemLanguage.Arabic: result = "AR"; break;
                 case SystemLanguage.Basque: result = "EU"; break;
-                case SystemLanguage.Belarusian: result = "BY"; break;
+                case SystemLanguage.Belarusian: result = "BE"; break;
                 case SystemLanguage.Bulgarian: result = "BG"; break;
                 case SystemLanguage.Catalan: result = "CA"; break;
                 case SystemLanguage.Chinese: result = "ZH"; break;

@@ -83,6 +83,11 @@ namespace MIDEVIA
 
         protected void OnDestroy()
         {
+            foreach (Sequence seq in this.sequences)
+            {
+                seq.Kill();
+            }
+            sequences.Clear();
             if (this.instances != null)
             {
                 foreach (var instance in instances)
