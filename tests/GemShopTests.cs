@@ -219,6 +219,7 @@ public class GemShopTests : SceneTest
     [InlineData("DailyRate|Rate us|Sprites/Star|TimeWarp", "Time Warp Time Warp for rating the game")]
     [InlineData("DailyFree|Click frenzy||ClickBonus10", "Click frenzy")]
     [InlineData("DailyGift|Gift|Sprites/Gift|25", "")]
+    [InlineData("DailyRate|Rate us|Sprites/Star", null)]
     public void DailyDealBonusKindsAndFallbacks(string deal, string name)
     {
         daily(deal);

@@ -74,7 +74,7 @@ public class TrackingTests : SceneTest
     }
 
     [Fact]
-    public void CustomDataHoldsElevenKeysAnEventAndOverwritesKnownOnes()
+    public void CustomDataHoldsTenKeysAnEventAndOverwritesKnownOnes()
     {
         for (int key = 0; key < 13; key++)
         {
@@ -83,7 +83,7 @@ public class TrackingTests : SceneTest
         tracking.SetCustomData("Full", "key0", 100);
         tracking.TrackEvent("Full");
 
-        Assert.Equal("LogEvent Full key0:long=100 " + string.Join(" ", Enumerable.Range(1, 10).Select(key => "key" + key + ":long=" + key)), lastFirebase);
+        Assert.Equal("LogEvent Full key0:long=100 " + string.Join(" ", Enumerable.Range(1, 9).Select(key => "key" + key + ":long=" + key)), lastFirebase);
     }
 
     [Fact]

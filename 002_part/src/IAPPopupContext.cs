@@ -121,15 +121,16 @@ public class IAPPopupContext : Context
 
         /// <summary>
         /// The deal string is '|'-separated: product name, fallback name, icon path, then a bonus
-        /// key or amount. The fourth part is read directly.
+        /// key or amount. A string with fewer parts is logged and gives a deal without name or icon.
         /// </summary>
         public DailyDealReward(string dealString, IAPPopupContext iapContext) : base(iapContext)
         {
             DealString = dealString;
             string[] parts = dealString.Split('|');
-            if (parts.Length < 3)
+            if (parts.Length < 4)
             {
                 Debug.Log("Missing parts for DailyDeal! " + dealString);
+                return;
             }
             ProductName = parts[0];
 

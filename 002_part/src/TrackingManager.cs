@@ -38,6 +38,7 @@ public class TrackingManager {
 	/// </summary>
 	public TrackingManager(GoogleAnalyticsV4 googleAnalytics, NextTransactionId transactionIdDelegate) {
 		this.transactionIdDelegate = transactionIdDelegate;
+		this.firstDayTimeIndex = PlayerPrefs.GetInt ("FirstDayTimeIndex");
 		if (USE_GOOGLE_ANALYTICS)
 		{
 			this.googleAnalytics = googleAnalytics;
@@ -128,9 +129,9 @@ public class TrackingManager {
 		// with that name, because nothing here clears it.
 		Dictionary<string,object> eventData = currentEventData.ContainsKey(eventName) ? currentEventData[eventName] : new Dictionary<string, object>();
 
-		// A key is added only while the dictionary holds at most 10 entries, so up to 11 keys can
-		// be stored. Keys that are already present are always overwritten.
-		if (eventData.Count <= 10 || eventData.ContainsKey(key)) { // Event names are limited to 10 dimensions
+		// A key is added only while the dictionary holds fewer than 10 entries, so up to 10 keys
+		// can be stored. Keys that are already present are always overwritten.
+		if (eventData.Count < 10 || eventData.ContainsKey(key)) { // Event names are limited to 10 dimensions
 			eventData[key] = value;
 		}
 
@@ -354,9 +355,10 @@ public class TrackingManager {
 
 			// Track app's funnel for Firebase
 			// Do not track second login
-			if (!Updater.IsCIC)
+			if (!Updater.IsCIC) {
 				FirebaseAnalytics.LogEvent("Intro_" + screenName);
-			TrackFacebookEvent("Intro_" + screenName);
+				TrackFacebookEvent("Intro_" + screenName);
+			}
 					
 			if(Application.isEditor)
 				Debug.Log ("Screen " + screenName);
@@ -809,12 +811,10 @@ public class TrackingManager {
 	}
 
 	/// <summary>
-	/// Meant to be called every frame. Elapsed time is kept in PlayerPrefs so it carries over
-	/// between sessions, and at most one step event fires per call.
+	/// Meant to be called every frame. Elapsed time and the step index are kept in PlayerPrefs so
+	/// they carry over between sessions, and at most one step event fires per call.
 	/// </summary>
 	public void UpdateFirstDayTracking() {
-		// The index is not saved, so after a restart the steps begin again from 0. Steps already
-		// passed then fire once per frame until the index catches up with the saved elapsed time.
 		if (firstDayTimeIndex < FIRST_DAY_TRACKING_STEPS.Length && isFirstDay ()) {
 			int trackStep = FIRST_DAY_TRACKING_STEPS [firstDayTimeIndex];
 			float elapsedTime = PlayerPrefs.GetFloat ("FirstDayElapsedTime");
@@ -826,6 +826,7 @@ public class TrackingManager {
 				TrackEvent (eventName);
 				Debug.Log ("FirstDayTracking " + eventName);
 				firstDayTimeIndex = firstDayTimeIndex + 1;
+				PlayerPrefs.SetInt ("FirstDayTimeIndex", firstDayTimeIndex);
 			}
 			PlayerPrefs.SetFloat ("FirstDayElapsedTime", elapsedTime);
 		}
