@@ -90,15 +90,15 @@ namespace MIDEVIA
             string resultString;
             // Rounds before splitting, so 89.6 s becomes 90 s.
             int totalTime = (int)Math.Round(t);
-            int minutes = 0;
+            int seconds = 0;
             bool isHoursOrMore = false;
             bool isDaysOrMore = false;
 
-            // In seconds mode, `minutes` actually holds the leftover seconds. From here on
-            // totalTime counts minutes.
+            // In seconds mode, `seconds` holds the leftover seconds. From here on totalTime
+            // counts minutes.
             if (isInSeconds)
             {
-                minutes = totalTime % 60;
+                seconds = totalTime % 60;
                 totalTime = totalTime / 60;
             }
             // 1440 minutes make one day. For example, 90061 s gives "1d1h1min1s".
@@ -126,10 +126,10 @@ namespace MIDEVIA
                 resultString += minutesleft + (LeanLocalization.GetTranslationText("AbbreviationMinutes") ?? "min");
             }
             // Seconds appear only below an hour, or when nothing else was written, so zero becomes
-            // "0s". Without isInSeconds, `minutes` stays 0.
-            if (((!isHoursOrMore && minutes > 0)) || string.IsNullOrEmpty(resultString))
+            // "0s". Without isInSeconds, `seconds` stays 0.
+            if ((!isHoursOrMore && seconds > 0) || string.IsNullOrEmpty(resultString))
             {
-                resultString += minutes + (LeanLocalization.GetTranslationText("AbbreviationSeconds") ?? "s");
+                resultString += seconds + (LeanLocalization.GetTranslationText("AbbreviationSeconds") ?? "s");
             }
             return resultString;
         }

@@ -9,7 +9,7 @@ namespace MIDEVIA
             get; private set;
         }
 
-        private AudioSource audioSorce;
+        private AudioSource audioSource;
 
         /// <summary>
         /// Instance is set in the constructor, so the last MusicManager created is the one used.
@@ -21,7 +21,7 @@ namespace MIDEVIA
 
         public void Start()
         {
-            audioSorce = GetComponent<AudioSource>();
+            audioSource = GetComponent<AudioSource>();
         }
 
         public static void PlayMusic(string music)
@@ -31,9 +31,9 @@ namespace MIDEVIA
 
         public static void PlayMusic(AudioClip music)
         {
-            // Needs Start to have run first, otherwise audioSorce is still null.
-            Instance.audioSorce.clip = music;
-            Instance.audioSorce.Play();
+            // Needs Start to have run first, otherwise audioSource is still null.
+            Instance.audioSource.clip = music;
+            Instance.audioSource.Play();
         }
     }
 }

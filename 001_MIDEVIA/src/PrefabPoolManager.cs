@@ -50,7 +50,7 @@ namespace MIDEVIA
             }
             // Needs an earlier PopInstance for the same prefab, because the indexer throws for a
             // prefab it has never seen.
-            List<GameObject> usedInstances = unusedInstancesLookup[prefab];
+            List<GameObject> unusedList = unusedInstancesLookup[prefab];
             IActivatableInstance activatableInstance = instance.GetComponentInChildren<IActivatableInstance>();
             if (activatableInstance != null)
             {
@@ -58,7 +58,7 @@ namespace MIDEVIA
             }
             instance.transform.SetParent(this.transform);
             instance.transform.position = OFFSCREEN;
-            usedInstances.Add(instance);
+            unusedList.Add(instance);
         }
 
         private GameObject createInstance(GameObject prefab)

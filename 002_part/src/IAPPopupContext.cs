@@ -818,13 +818,13 @@ public class IAPPopupContext : Context
             }
             else
             {
-                PopupContext vsContext = Ingame.Instance.GameViewContext.PopupContext;
+                PopupContext popupContext = Ingame.Instance.GameViewContext.PopupContext;
 
                 Ingame.Instance.MetaContext.OnPromotionClosed();
 
                 if (ActionPopup.Equals("ResetPopup"))
                 {//##### ResetPopup ##### 
-                    vsContext.OnLevelup();
+                    popupContext.OnLevelup();
                 }
                 else if (ActionPopup.StartsWith("Premium"))
                 {//##### PremiumPopup##### 
@@ -1153,15 +1153,15 @@ public class IAPPopupContext : Context
             {
                 keyBase = newSpecialDeal.ProductName.Substring(0, newSpecialDeal.ProductName.Length - m.Value.Length);
             }
-            string descrKey = LeanLocalization.GetTranslationText(keyBase);
+            string nameFormat = LeanLocalization.GetTranslationText(keyBase);
             string baseDescription = LeanLocalization.GetTranslationText(keyBase + "Description");
             // The second description part is added only for multipliers up to 5.
             if (multi <= 5)
             {
-                string p2Key = LeanLocalization.GetTranslationText(keyBase + "DescriptionPart2");
-                if (!string.IsNullOrEmpty(p2Key))
+                string descriptionPart2 = LeanLocalization.GetTranslationText(keyBase + "DescriptionPart2");
+                if (!string.IsNullOrEmpty(descriptionPart2))
                 {
-                    baseDescription += "\n" + p2Key;
+                    baseDescription += "\n" + descriptionPart2;
                 }
             }
 
@@ -1203,9 +1203,9 @@ public class IAPPopupContext : Context
             {
                 basicDescription = string.Format(baseDescription, points, multiString);
             }
-            if (descrKey != null)
+            if (nameFormat != null)
             {
-                localizedName = string.Format(descrKey, multiString);
+                localizedName = string.Format(nameFormat, multiString);
                 // Capitalizes the first letter, because translations may begin lower-case when
                 // used mid-sentence.
                 if (!string.IsNullOrEmpty(localizedName) && Char.IsLower(localizedName[0]))
@@ -1234,12 +1234,12 @@ public class IAPPopupContext : Context
 
         // A product-specific on-screen title and description, when translated, override the values
         // built above.
-        string OnScreenOfferTitleKey = LeanLocalization.GetTranslationText(PremiumManager.GetProductLocaKey(newSpecialDeal.ProductName));
-        if (OnScreenOfferTitleKey == null)
+        string onScreenOfferTitle = LeanLocalization.GetTranslationText(PremiumManager.GetProductLocaKey(newSpecialDeal.ProductName));
+        if (onScreenOfferTitle == null)
         {
-            OnScreenOfferTitleKey = localizedName; //Use default Title as fallback
+            onScreenOfferTitle = localizedName; //Use default Title as fallback
         }
-        localizedName = OnScreenOfferTitleKey;
+        localizedName = onScreenOfferTitle;
         newSpecialDeal.Description = LeanLocalization.GetTranslationText(PremiumManager.GetProductLocaKey(newSpecialDeal.ProductName) + "Description") ?? basicDescription;
         newSpecialDeal.LocalizedName = localizedName;
 

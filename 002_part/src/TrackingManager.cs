@@ -383,10 +383,10 @@ public class TrackingManager {
         }
 	}
 
-	public void TrackAuthMethod(string authMedod) {
+	public void TrackAuthMethod(string authMethod) {
         try {
 			// Track auth method for Firebase
-			FirebaseAnalytics.SetUserProperty("AuthMethod", authMedod);
+			FirebaseAnalytics.SetUserProperty("AuthMethod", authMethod);
         } catch (Exception e) {
             Debug.LogError("TrackAuthMethod Error: " + e.Message);
         }
