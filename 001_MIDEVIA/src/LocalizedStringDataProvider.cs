@@ -17,8 +17,7 @@ namespace MIDEVIA
         {
             get
             {
-                string phrase = LeanLocalization.GetTranslationText(this.Phrase.Value as string) ?? Phrase.Value as string;
-                return phrase;
+                return LeanLocalization.GetTranslationText(this.Phrase.Value as string) ?? Phrase.Value as string;
             }
         }
 

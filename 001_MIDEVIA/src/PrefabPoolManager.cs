@@ -124,7 +124,7 @@ namespace MIDEVIA
                 activatableInstance.SetActive(true);
             }
 
-            return instance.gameObject;
+            return instance;
         }
     }
 }

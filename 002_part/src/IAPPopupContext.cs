@@ -1170,12 +1170,11 @@ public class IAPPopupContext : Context
             }
 
             // A missing "Multi<n>" translation falls back to the plain number.
-            string baseMulti = LeanLocalization.GetTranslationText("Multi" + multi);
-            if (baseMulti == null)
+            string multiString = LeanLocalization.GetTranslationText("Multi" + multi);
+            if (multiString == null)
             {
-                baseMulti = multi.ToString();
+                multiString = multi.ToString();
             }
-            string multiString = baseMulti;
             newSpecialDeal.MultiplierText = null;
             string points;
             // Short texts and texts like "x3" are used as they are. Longer words get the number
@@ -1219,17 +1218,15 @@ public class IAPPopupContext : Context
             // Without a multiplier, the name falls back in order: translation, then store display
             // name, then raw product name.
             basicDescription = LeanLocalization.GetTranslationText(newSpecialDeal.ProductName + "Description");
-            string localized = LeanLocalization.GetTranslationText(newSpecialDeal.ProductName);
-            if (localized == null)
+            localizedName = LeanLocalization.GetTranslationText(newSpecialDeal.ProductName);
+            if (localizedName == null)
             {
-                localized = PremiumManager.GetProductDisplayName(newSpecialDeal.ProductName);
-                if (localized == null)
+                localizedName = PremiumManager.GetProductDisplayName(newSpecialDeal.ProductName);
+                if (localizedName == null)
                 {
-                    localized = newSpecialDeal.ProductName;
+                    localizedName = newSpecialDeal.ProductName;
                 }
             }
-
-            localizedName = localized;
         }
 
         // A product-specific on-screen title and description, when translated, override the values
@@ -1373,8 +1370,7 @@ public class IAPPopupContext : Context
     /// </summary>
     public double CalcReferencePrice ()
     {
-		double referencePrice = referenceGemPackage.Price / referenceGemPackage.RewardAmount;
-        return referencePrice;
+        return referenceGemPackage.Price / referenceGemPackage.RewardAmount;
     }
 
     private void updatePackageWorth(SpecialDeal specialDeal)
