@@ -101,7 +101,7 @@ namespace MIDEVIA
                 seconds = totalTime % 60;
                 totalTime = totalTime / 60;
             }
-            // 1440 minutes make one day. For example, 90061 s gives "1d1h1min1s".
+            // 1440 minutes make one day. For example, 90061 s gives "1d1h".
             if (totalTime >= 24 * 60)
             {
                 resultString = (totalTime / (24 * 60)) + (LeanLocalization.GetTranslationText("AbbreviationDays") ?? "d");

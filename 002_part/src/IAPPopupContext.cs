@@ -1325,10 +1325,9 @@ public class IAPPopupContext : Context
         }
         else
         {
-            // This check is a separate statement, not part of the else chain. It runs for every
-            // product.
             newSpecialDeal.Icon = "Sprites/Deals_shopIcon";
-        } if (newSpecialDeal.ProductName.Contains("StarterBundle") || newSpecialDeal.ProductName.Contains("StarterPackage"))
+        }
+        if (newSpecialDeal.ProductName.Contains("StarterBundle") || newSpecialDeal.ProductName.Contains("StarterPackage"))
         {
             PromoNeedsText = true;
         }

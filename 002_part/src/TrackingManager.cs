@@ -291,7 +291,7 @@ public class TrackingManager {
 					.SetPrice (amount)
 					.SetQuantity (1);
 			if (premiumReward > 0) {
-				builder.SetCustomMetric (18 /*PremiumEarned*/, premiumReward.ToString ());
+				builder.SetCustomMetric ((int)Tracking.CustomMetrics.PremiumEarned, premiumReward.ToString ());
 				builder.SetCustomDimension (14 /*PremiumProductReward (IDF_PremiumStore_All)*/, "Paid");
 				builder.SetCustomDimension (15 /*PremiumProductRewardType*/, "Payment");
 				// Since this tries to track which product lead to the purchase this information is not always given for instance for offerwalls for
@@ -573,7 +573,7 @@ public class TrackingManager {
 				EventHitBuilder eventHitBuilder = EventHitBuilder
 					.SetEventCategory (Tracking.EventCategories.Monetization.ToString ())
 					.SetEventAction (Tracking.Events.PremiumSpent.ToString ());
-				eventHitBuilder.SetCustomMetric (17 /* PremiumSpent */, premiumPrice.ToString ());
+				eventHitBuilder.SetCustomMetric ((int)Tracking.CustomMetrics.PremiumSpent, premiumPrice.ToString ());
 				eventHitBuilder.SetCustomDimension (17 /* PremiumProduct */, productName);
 				eventHitBuilder.SetEventLabel (productName).SetEventValue (premiumPrice);
 
