@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The bound view components of the 001 part, on objects of a scene as Unity runs them.
+/// The bound view components, on objects of a scene as Unity runs them.
 /// </summary>
 public class BindingTests : SceneTest
 {

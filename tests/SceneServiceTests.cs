@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The 001 part's scene services: music, saved values and window targets.
+/// The scene services: music, saved values and window targets.
 /// </summary>
 public class SceneServiceTests : SceneTest
 {
